@@ -33,9 +33,9 @@ public static class Play
 
     public static void Main(string[] args)
     {
-        if (args.Length > 0 && (args.Length != 6 || !args.All(a => int.TryParse(a, out var t) && t >= 1 && t <= 7)))
+        if (args.Length > 0 && (args.Length != 6 || !args.All(a => int.TryParse(a, out var t) && t >= 1 && t <= 7) || !args.Take(5).Contains(args[5])))
         {
-            Console.WriteLine("usage: dotnet run --project play [-- TYPE TYPE TYPE TYPE TYPE KING], each 1 to 7");
+            Console.WriteLine("usage: dotnet run --project play [-- TYPE TYPE TYPE TYPE TYPE KING], types 1 to 7, the king one of the five");
             return;
         }
         if (args.Length > 0)
@@ -126,7 +126,7 @@ public static class Play
                 var tile = Board.GetTile(r, c);
                 if (tile != null && tile != Board._rabbish)
                 {
-                    row.Append($" {c}:{tile.name,-9} {Standing(tile),-14}|");
+                    row.Append($" {c}:{tile.name,-9} {Standing(tile),-15}|");
                 }
             }
             if (row.Length > 0)
@@ -224,7 +224,7 @@ public static class Play
             "_hpBarText", Shown("hp text", info).AddComponent<Text>(),
             "_attackBarImage", Shown("attack bar", info).AddComponent<Image>(),
             "_attackBarText", Shown("attack text", info).AddComponent<Text>(),
-            "_kingImage", Shown("crown", info),
+            "_kingImage", Shown("crown", info, false),
             "_moveButton", Button("move", info, Director, "MoveButtonClicked"),
             "_attackButton", Button("attack", info, Director, "AttackButtonClicked"));
         Button("close", info, Director, "CancelButtonClicked");
