@@ -12,27 +12,33 @@ using Random = UnityEngine.Random;
 /// Plays GameScene as the start builds it, through the start's own commands, on a known board.
 /// Units are put on tiles before the frames run, as input.
 /// </summary>
-public class JobTests
+public abstract class MatchTests
 {
-    public JobTests()
+    protected MatchTests()
     {
         Random.InitState(3);
         Application.quitRequested = false;
         Play.Start();
     }
 
-    static string Do(string command) => Play.Command(command);
-    static GameObject Tile(int r, int c) => Play.Board.GetTile(r, c);
-    static GameObject On(int r, int c) => Tile(r, c).GetComponent<HexTileController>().Unit();
-    static BattleController Battle(GameObject unit) => unit.GetComponent<BattleController>();
-    static CursorCreater Cursors => Play.Director.GetComponent<CursorCreater>();
-    static CPUController Cpu => Play.Director.GetComponent<CPUController>();
+    protected static string Do(string command) => Play.Command(command);
+    protected static GameObject Tile(int r, int c) => Play.Board.GetTile(r, c);
+    protected static GameObject On(int r, int c) => Tile(r, c).GetComponent<HexTileController>().Unit();
+    protected static BattleController Battle(GameObject unit) => unit.GetComponent<BattleController>();
+    protected static CursorCreater Cursors => Play.Director.GetComponent<CursorCreater>();
+    protected static CPUController Cpu => Play.Director.GetComponent<CPUController>();
 
-    static GameObject Unit(int player, string name) => Object.FindObjectsOfType<BattleController>()
+    protected static GameObject Unit(int player, string name) => Object.FindObjectsOfType<BattleController>()
         .First(b => b.Name() == name && b.GetComponent<UnitController>().GetPlayer() == player).gameObject;
 
-    static void Put(GameObject unit, int r, int c) => unit.transform.position = Tile(r, c).transform.position;
+    protected static void Put(GameObject unit, int r, int c) => unit.transform.position = Tile(r, c).transform.position;
+}
 
+/// <summary>
+/// One test a job of ../shared/JOBS.md.
+/// </summary>
+public class JobTests : MatchTests
+{
     static GameObject[] CursorTiles() => Object.FindObjectsOfType<Collider>().Where(c => c.tag == "Cursor")
         .Select(c => Object.FindObjectsOfType<HexTileController>().First(t => Flat(t.transform.position, c.transform.position) < 0.1f).gameObject).ToArray();
 

@@ -2,29 +2,12 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 
 /// <summary>
 /// The rules that the jobs rest on, on the board the start builds.
 /// </summary>
-public class RuleTests
+public class RuleTests : MatchTests
 {
-    public RuleTests()
-    {
-        Random.InitState(3);
-        Play.Start();
-    }
-
-    static GameObject Tile(int r, int c) => Play.Board.GetTile(r, c);
-    static CursorCreater Cursors => Play.Director.GetComponent<CursorCreater>();
-    static CPUController Cpu => Play.Director.GetComponent<CPUController>();
-    static BattleController Battle(GameObject unit) => unit.GetComponent<BattleController>();
-    static void Put(GameObject unit, int r, int c) => unit.transform.position = Tile(r, c).transform.position;
-
-    static GameObject Unit(int player, string name) => Object.FindObjectsOfType<BattleController>()
-        .First(b => b.Name() == name && b.GetComponent<UnitController>().GetPlayer() == player).gameObject;
-
     [Fact]
     public void TileGetterNeighboursAreTheAdjacentTilesInTheirDirectionsOnEvenAndOddRows()
     {
@@ -58,7 +41,7 @@ public class RuleTests
     [InlineData(false, false, 2, 2, null)]
     public void TheMatchEndsOnAFallenKingOrThreeFallenAndBothKingsFallingIsALoss(bool playerKing, bool cpuKing, int playerFallen, int cpuFallen, string result)
     {
-        Play.Command("wait 4");
+        Do("wait 4");
         if (playerKing)
         {
             Battle(Unit(1, "Hero")).Damage(99);
@@ -70,7 +53,7 @@ public class RuleTests
         Play.Director._DeathUnit.AddRange(Enumerable.Range(0, playerFallen).Select(i => new GameObject("fallen")));
         Cpu._DeathUnit.AddRange(Enumerable.Range(0, cpuFallen).Select(i => new GameObject("fallen")));
         Assert.Equal(result != null, Play.Director.IsEnd());
-        var screen = Play.Command("wait 2.1");
+        var screen = Do("wait 2.1");
         Assert.Contains(result == null ? "scene GameScene" : $"result: {result},", screen);
     }
 
@@ -82,7 +65,7 @@ public class RuleTests
     public void TheTargetIsAnEnemyWithinTheUnitsReach(int player, string name, int enemyRow, int enemyColumn, bool canAttack)
     {
         Put(Unit(3 - player, player == 1 ? "Golem" : "Grunt"), enemyRow, enemyColumn);
-        Play.Command("wait 0.1");
+        Do("wait 0.1");
         Assert.Equal(canAttack, Cursors.CanAttack(Unit(player, name)));
     }
 
@@ -91,7 +74,7 @@ public class RuleTests
     {
         Put(Unit(1, "Foot"), 0, 1);
         Put(Unit(1, "Grunt"), 7, 5);
-        Play.Command("wait 0.1");
+        Do("wait 0.1");
         Assert.False(Cursors.CanAttack(Unit(1, "Dog")));
         Assert.Equal(new[] { Tile(8, 1), Tile(7, 0) }, Cursors.MoveTiles(Unit(1, "Hero")));
         Assert.Equal(new[] { Tile(7, 4), Tile(6, 5), Tile(8, 5) }, Cursors.MoveTiles(Unit(1, "Grunt")));
@@ -103,7 +86,7 @@ public class RuleTests
         var dog = Unit(1, "Dog");
         var foot = Unit(2, "Foot");
         Put(dog, 4, 5);
-        Play.Command("wait 0.1");
+        Do("wait 0.1");
         Play.Director._canChengeTurn = true;
         Cpu.TurnInterval();
         Assert.True(Battle(dog).HP() < 10);
@@ -118,7 +101,7 @@ public class RuleTests
         Put(foot, 0, 3);
         Put(Unit(2, "Golem"), 0, 2);
         Put(Unit(2, "Wizard"), 1, 2);
-        Play.Command("wait 0.1");
+        Do("wait 0.1");
         Play.Director._canChengeTurn = true;
         Cpu.TurnInterval();
         Assert.Equal(Tile(0, 3).transform.position.z, foot.transform.position.z);
