@@ -169,11 +169,15 @@ public class CursorCreater : MonoBehaviour
     private bool ArrangeUnit(GameObject _unit)
     {
         var _location = _unit.GetComponent<UnitController>().CurrentLocation();
+        if (_location == null)
+        {
+            return false;
+        }
         for (int x = 0; x < _mapCreaterScript.GetLength0(); x++)
         {
             for (int z = 0; z < _mapCreaterScript.GetLength1(); z++)
             {
-                if (_location != null && _mapCreaterScript.GetTile(x, z) == _location)
+                if (_mapCreaterScript.GetTile(x, z) == _location)
                 {
                     _tileGetter.Arrangements(x, z);
                     return true;
