@@ -124,7 +124,7 @@ public static class Play
             for (int c = 0; c < Board.GetLength1(); c++)
             {
                 var tile = Board.GetTile(r, c);
-                if (tile != null && tile != Board._rabbish)
+                if (tile != Board._rabbish)
                 {
                     row.Append($" {c}:{tile.name,-9} {Standing(tile),-15}|");
                 }

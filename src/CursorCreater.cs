@@ -150,11 +150,11 @@ public class CursorCreater : MonoBehaviour
         }
         foreach (var _index in _indexes)
         {
-            // TileGetter does not range-check, and destroyed or _rabbish slots are no tiles.
+            // TileGetter does not range-check, and _rabbish slots are no tiles.
             if (_index.x >= 0 && _index.x < _mapCreaterScript.GetLength0() && _index.y >= 0 && _index.y < _mapCreaterScript.GetLength1())
             {
                 var _tile = _mapCreaterScript.GetTile(_index.x, _index.y);
-                if (_tile != null && _tile != _mapCreaterScript._rabbish)
+                if (_tile != _mapCreaterScript._rabbish)
                 {
                     _tiles.Add(_tile);
                 }

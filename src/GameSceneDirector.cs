@@ -15,6 +15,7 @@ public class GameSceneDirector : MonoBehaviour
 
     private GameObject _kingUnit;
     private bool _isWin;
+    private bool _isEndSceneLoading;
     private List<GameObject> _myUnitList = new List<GameObject>();
     public List<GameObject> _DeathUnit = new List<GameObject>();
     private int _playerTurn;
@@ -128,10 +129,9 @@ public class GameSceneDirector : MonoBehaviour
                 GameProgression();
             }
         }
-        else
+        else if (!_isEndSceneLoading)
         {
-            // Runs every frame once the game has ended, so a new EndSceneLoad coroutine is started
-            // each frame until the scene changes.
+            _isEndSceneLoading = true;
             StartCoroutine(EndSceneLoad());
         }
     }
@@ -325,8 +325,8 @@ public class GameSceneDirector : MonoBehaviour
                     return;
                 }
             }
-            // The hit is only filled in when the ray struck something, and RayActionMove reads
-            // _clickedObject, which is null after a miss.
+            // The hit is only filled in when the ray struck something; after a miss _clickedObject
+            // is null and RayActionMove does nothing.
             if (_mode == MODE.MOVE)
             {
                 RayActionMove(hit);
@@ -336,7 +336,7 @@ public class GameSceneDirector : MonoBehaviour
 
     private void RayActionMove(RaycastHit _hit)
     {
-        if (_clickedObject.tag == "Cursor")
+        if (_clickedObject != null && _clickedObject.tag == "Cursor")
         {
             _canRayAction = false;
             _selectedUnit.GetComponent<UnitController>().MoveUnit(_hit.collider.gameObject);

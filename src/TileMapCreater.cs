@@ -128,10 +128,11 @@ public class TileMapCreater : MonoBehaviour
             _sortedTileArray[9, i] = _tileArray[4, i * 2 + 1];
         }
         // Sorted row 9 (the odd z tiles of x=4) is destroyed, leaving the board with 9 usable
-        // rows.
+        // rows; Destroy takes effect at the frame's end, so its slots are emptied here.
         for(int i = 0; i < 6; i++)
         {
             Destroy(_sortedTileArray[9, i]);
+            _sortedTileArray[9, i] = null;
         }
         for (int i = 0; i < _sortedTileArray.GetLength(0); i++)
         {

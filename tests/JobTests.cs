@@ -59,7 +59,7 @@ public class JobTests : MatchTests
     {
         for (int r = 0; r < Play.Board.GetLength0(); r++)
         {
-            Assert.Equal(r > 8 ? 0 : 7 - r % 2, Enumerable.Range(0, 7).Count(c => Tile(r, c) != null && Tile(r, c) != Play.Board._rabbish));
+            Assert.Equal(r > 8 ? 0 : 7 - r % 2, Enumerable.Range(0, 7).Count(c => Tile(r, c) != Play.Board._rabbish));
         }
         Assert.Contains("[player turn]", Do("wait 1.6"));
         Assert.DoesNotContain("[player turn]", Do("wait 2"));
@@ -100,6 +100,7 @@ public class JobTests : MatchTests
         Assert.Empty(CursorTiles());
         Do("click 0 0");
         Do("press move");
+        Assert.DoesNotContain("exception", Heard(() => Do("click 9 0")));
         Assert.Contains("turns: player 1, opponent 2", Do("click 1 0"));
         Do("wait 0.1");
         Assert.Equal(Tile(1, 0), On(1, 0).GetComponent<UnitController>().CurrentLocation());

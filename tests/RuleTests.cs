@@ -70,7 +70,7 @@ public class RuleTests : MatchTests
     }
 
     [Fact]
-    public void OwnUnitsOffBoardDestroyedAndRabbishSlotsAreNoTargetsOrMoves()
+    public void OwnUnitsOffBoardAndRabbishSlotsAreNoTargetsOrMoves()
     {
         Put(Unit(1, "Foot"), 0, 1);
         Put(Unit(1, "Grunt"), 7, 5);
